@@ -40,12 +40,7 @@ namespace Subassembly
                 needToGenerateProxyDllCode = true;
             else
             {
-                // With the library present but no template, the constructor returns before
-                // InitializeMethods, so the method infos and proxy stay null and every forwarded
-                // call throws NullReferenceException.
-                if (!File.Exists(tplFilePath))
-                    return; 
-                else
+                if (File.Exists(tplFilePath))
                 {
                     DateTime dllWriteTime, tplWriteTime;
                     dllWriteTime = File.GetLastWriteTime(dllFilePath);

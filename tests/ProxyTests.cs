@@ -61,6 +61,14 @@ public class ProxyTests : IDisposable
     }
 
     [Fact]
+    public void ExistingLibraryIsLoadedWithoutTheTemplate()
+    {
+        Start();
+        File.Delete(Template);
+        AssertFourCalls(Start(), Values);
+    }
+
+    [Fact]
     public void StartFailsOnAMissingOrBrokenTemplate()
     {
         File.Delete(Template);
