@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Microsoft.CSharp;
@@ -87,13 +88,12 @@ namespace Subassembly
         /// <param name="dllFile">The created proxy dll file.</param>
         static void InitializeMethods(string dllFile)
         {
-            // Any load, type lookup or construction failure is swallowed here, leaving the static
-            // fields null; the failure only shows when one of the forwarding methods is called.
+            // Any load, type lookup or construction failure is thrown on with its cause, out of
+            // the static constructor.
             try
             {
                 Assembly assembly = Assembly.LoadFrom(dllFile);
-                // Passing true makes GetType throw if the generated class is absent, which the
-                // catch below turns into a silent null state.
+                // Passing true makes GetType throw if the generated class is absent.
                 Type type = assembly.GetType("Autodesk.SubassemblyComposer.CivilRuntime.Graben_unverbaut_Bettungstyp_2_variabel_V2021", true);
 
                 // GetMethod returns null for a missing or overloaded-ambiguous name; a null here
@@ -105,8 +105,9 @@ namespace Subassembly
 
                 _subassemblyProxy = Activator.CreateInstance(type);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                throw new ApplicationException("Failed to load the proxy class from " + dllFile + "!", ex);
             }
         }
 
@@ -127,7 +128,7 @@ namespace Subassembly
                 CompilerResults cr = objCSharpCodePrivoder.CompileAssemblyFromSource(cp, sourceCodes);
                 if (cr.Errors.HasErrors)
                 {
-                    throw new ApplicationException("Failed to compile assembly from source!" + cr.Errors.ToString());
+                    throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, cr.Errors.Cast<CompilerError>()));
                 }
             }
         }

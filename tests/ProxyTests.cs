@@ -76,10 +76,17 @@ public class ProxyTests : IDisposable
         Assert.NotEqual(0, run.exitCode);
         Assert.Contains("ProxyDllTemplate.tpl", run.output);
 
+        string template = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ProxyDllTemplate.tpl"));
         File.WriteAllText(Template, "not C#");
         run = Start();
         Assert.NotEqual(0, run.exitCode);
         Assert.Contains("Failed to compile assembly from source!", run.output);
+        Assert.Contains("error CS", run.output);
         Assert.False(File.Exists(Library));
+
+        File.WriteAllText(Template, template.Replace("namespace Autodesk.", "namespace Other."));
+        run = Start();
+        Assert.NotEqual(0, run.exitCode);
+        Assert.Contains("TypeLoadException", run.output);
     }
 }
