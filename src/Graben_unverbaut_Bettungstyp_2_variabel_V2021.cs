@@ -123,9 +123,9 @@ namespace Subassembly
             CompilerParameters cp = new CompilerParameters(assembliesReferenced, outputDLLPath, true);
             cp.GenerateExecutable = false;
 
-            using (CSharpCodeProvider objCSharpCodePrivoder = new CSharpCodeProvider())
+            using (CSharpCodeProvider objCSharpCodeProvider = new CSharpCodeProvider())
             {
-                CompilerResults cr = objCSharpCodePrivoder.CompileAssemblyFromSource(cp, sourceCodes);
+                CompilerResults cr = objCSharpCodeProvider.CompileAssemblyFromSource(cp, sourceCodes);
                 if (cr.Errors.HasErrors)
                 {
                     throw new ApplicationException("Failed to compile assembly from source!" + Environment.NewLine + string.Join(Environment.NewLine, cr.Errors.Cast<CompilerError>()));
