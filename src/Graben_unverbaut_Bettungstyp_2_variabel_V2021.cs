@@ -66,7 +66,7 @@ namespace Subassembly
                 string sysLib_Forms = "System.Windows.Forms.dll";
                 string sysLib_CSharp = "Microsoft.CSharp.dll";
                 string sysLib = "System.dll"; // For .Net 4.0 and later
-                string[] referencedAssemlies = new string[] { sysLib_Forms, sysLib_CSharp, sysLib};
+                string[] referencedAssemblies = new string[] { sysLib_Forms, sysLib_CSharp, sysLib};
 
                 // Deleting first means a failed compile leaves no library at all rather than a
                 // stale one, so the next type load retries generation.
@@ -75,7 +75,7 @@ namespace Subassembly
                 // A compile error throws out of the static constructor, which makes this type
                 // unusable for the rest of the process (TypeInitializationException on every later
                 // access).
-                CompileCodes(sourceCodes, referencedAssemlies, dllFilePath);
+                CompileCodes(sourceCodes, referencedAssemblies, dllFilePath);
             }
 
             //Initialize method info
